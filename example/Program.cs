@@ -43,12 +43,6 @@ while ( ( line = Console.ReadLine() ) != null )
         continue;
     }
 
-    int segments = 0;
-    for ( int i = 0; i < game.Level.transform.childCount; i++ )
-    {
-        segments += game.Level.transform.GetChild( i ).gameObject.activeSelf ? 1 : 0;
-    }
-
     var ship = game.Player.gameObject;
-    Console.WriteLine( $"t={Time.time:F2}s score={game.Score.score} height={ship.transform.position.y:F2} segments={segments} {( ship.activeSelf ? "alive" : "dead" )}" );
+    Console.WriteLine( $"t={Time.time:F2}s score={game.Score.score} height={ship.transform.position.y:F2} segments={game.ActiveSegments().Count} {( ship.activeSelf ? "alive" : "dead" )}" );
 }

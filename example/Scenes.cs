@@ -1,5 +1,6 @@
 // The host's part of Unity for this game: builds the two scenes as the Unity scenes hold them, sets
 // the serialized fields as Unity deserializes them, and runs frames. No game logic lives here.
+using System.Collections.Generic;
 using System.Reflection;
 using CyvoNor.Game;
 using CyvoNor.Management;
@@ -27,6 +28,24 @@ namespace CyvoNor.Example
         public Animator PlayerAnim;
         public GameStart Start;
         public GameObject TapAnim;
+
+        /// <summary>
+        /// The level's active segments, in the order they hang under it.
+        /// </summary>
+        public List<GameObject> ActiveSegments()
+        {
+            var found = new List<GameObject>();
+            for ( int i = 0; i < Level.transform.childCount; i++ )
+            {
+                var child = Level.transform.GetChild( i ).gameObject;
+                if ( child.activeSelf )
+                {
+                    found.Add( child );
+                }
+            }
+
+            return found;
+        }
 
         /// <summary>
         /// What the game over screen's replay button does: the run's objects start afresh.

@@ -58,17 +58,7 @@ namespace CyvoNor.Tests
         /// </summary>
         private List<GameObject> Segments()
         {
-            var found = new List<GameObject>();
-            for ( int i = 0; i < g.Level.transform.childCount; i++ )
-            {
-                var child = g.Level.transform.GetChild( i ).gameObject;
-                if ( child.activeSelf )
-                {
-                    found.Add( child );
-                }
-            }
-
-            return found.OrderBy( s => s.transform.position.x ).ToList();
+            return g.ActiveSegments().OrderBy( s => s.transform.position.x ).ToList();
         }
 
         private float ViewportX( Vector3 position )

@@ -288,9 +288,9 @@ namespace UnityEngine
             {
                 for ( int j = i + 1; j < colliders.Count; j++ )
                 {
-                    Collider2D a = colliders[i], b = colliders[j];
+                    BoxCollider2D a = colliders[i], b = colliders[j];
                     var body = a.attachedRigidbody;
-                    if ( ( body != null && body == b.attachedRigidbody ) || !BoxCollider2D.Overlap( colliders[i], colliders[j] ) )
+                    if ( ( body != null && body == b.attachedRigidbody ) || !BoxCollider2D.Overlap( a, b ) )
                     {
                         continue;
                     }
