@@ -186,7 +186,7 @@ namespace CyvoNor.Game
             // Remember active segment
             m_ActiveSegments.AddLast( segment );
 
-            // Parect under this
+            // Parent under this
             segment.transform.SetParent( transform );
         }
 
@@ -262,7 +262,7 @@ namespace CyvoNor.Game
             // Add to collection
             m_ActiveSegments.AddLast( segment );
 
-            // Parect under this
+            // Parent under this
             segment.transform.SetParent( transform );
         }
 
