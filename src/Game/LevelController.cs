@@ -215,8 +215,7 @@ namespace CyvoNor.Game
             var lastSegment = m_ActiveSegments.Last.Value;
 
             // Check threshold
-            var shouldSpawn = SegmentViewportXPosition( lastSegment ) <= m_SpawnSegmentThreshold;
-            return shouldSpawn;
+            return SegmentViewportXPosition( lastSegment ) <= m_SpawnSegmentThreshold;
         }
 
         /// <summary>
@@ -228,8 +227,7 @@ namespace CyvoNor.Game
             var toRemove = m_ActiveSegments.First.Value;
 
             // Check threshold
-            var shouldRemove = SegmentViewportXPosition( toRemove ) <= m_RemoveSegmentThreshold;
-            return shouldRemove;
+            return SegmentViewportXPosition( toRemove ) <= m_RemoveSegmentThreshold;
         }
 
         /// <summary>
@@ -311,10 +309,8 @@ namespace CyvoNor.Game
             // render layer mask has a right edge at 0.
             var bounds = levelSegment.SegmentBounds;
 
-            // Only x
-            var right = Vector3.Scale( bounds.max, Vector3.right );
-            // Keeps only x. For example, with bounds.max = (12, 3, 1) this gives (12, 0, 0).
-            return right;
+            // Only x. For example, with bounds.max = (12, 3, 1) this gives (12, 0, 0).
+            return Vector3.Scale( bounds.max, Vector3.right );
         }
 
         /// <summary>
