@@ -117,7 +117,7 @@ namespace CyvoNor.Game
             while ( ShouldSpawnNewSegment() )
             {
                 // A loop rather than a single spawn, so that several short segments can be added
-                // in one step until the right edge is past 1.5 viewport widths.
+                // in one step until the right edge is past the spawn threshold.
                 SpawnNewSegment();
             }
 
@@ -253,8 +253,8 @@ namespace CyvoNor.Game
 
             // Spawn new segment
             var index = Random.Range( 0, validSegments.Length );
-            // The offset of -0.05 overlaps the new segment slightly with the previous one, so no
-            // gap appears between them.
+            // The negative spawn offset overlaps the new segment slightly with the previous one, so
+            // no gap appears between them.
             var segment = Pool.Borrow( validSegments[index], position );
 
             // Add to collection

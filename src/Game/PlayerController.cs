@@ -297,7 +297,7 @@ namespace CyvoNor.Game
         {
             var speedY = m_Rigidbody.velocity.y;
             // Faster climbing speeds up the flap animation. For example, a y speed of 6 with
-            // multiplier 0.33 gives 1.98. Falling is clamped to the minimum of 0.1.
+            // multiplier 0.33 gives 1.98. Falling is clamped to m_MinAnimSpeed.
             var speed = Mathf.Max(m_MinAnimSpeed, speedY * m_AnimSpeedMultiplier);
 
             m_PlayerAnim.speed = speed;

@@ -112,7 +112,7 @@ namespace CyvoNor.Management
             // Check if we should do ad stuff. No ad while rate dialog is visible.
             if (ShouldShowAd())
             {
-                // The ad is shown only after more than 60 seconds since the last one.
+                // The ad is shown only after more than m_AdTimeThreshold seconds since the last one.
                 DisplayAnAd();
             }
         }
